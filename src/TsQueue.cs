@@ -184,6 +184,12 @@ namespace Torrimex.Toolkit.Collections
                 }
                 catch (InvalidOperationException) 
                 { 
+                    // Without a reader nothing waits, so the empty queue ends a drain.
+                    if (Count == 0 && !Enabled)
+                    {
+                        _Run = false;
+                        break;
+                    }
                 }
                 catch(Exception ex)
                 { 
