@@ -210,7 +210,8 @@ namespace Torrimex.Toolkit.Collections
 
         protected void OnItemDequeued(ItemDequeuedEventArgs e)
         {
-            if (this._ItemDequeued != null) _ItemDequeued(this, e);
+            ItemDequeuedEventHandler handler = this._ItemDequeued;
+            if (handler != null) handler(this, e);
         }
 
         public void Dispose()
