@@ -18,9 +18,9 @@ namespace Torrimex.Toolkit.Collections
 		public static void Execute(List<T> collection, Predicate<T> match, DoActionCallback perform)
 		{
 			// FindAll returns a new list, so the action can change the source collection freely.
-			List<T> itemsToRemove = collection.FindAll(match);
-			foreach (T itemToRemove in itemsToRemove) perform(itemToRemove);
-			itemsToRemove.Clear();
+			List<T> matchingItems = collection.FindAll(match);
+			foreach (T matchingItem in matchingItems) perform(matchingItem);
+			matchingItems.Clear();
 		}
 
 		/// <summary>
@@ -29,18 +29,18 @@ namespace Torrimex.Toolkit.Collections
 		/// </summary>
 		public static void Execute(IList<T> collection, Predicate<T> match, DoActionCallback perform)
 		{
-			List<T> itemsToRemove = new List<T>();
-			foreach (T item in collection) if (match(item)) itemsToRemove.Add(item);
-			foreach (T itemToRemove in itemsToRemove) perform(itemToRemove);
-			itemsToRemove.Clear();
+			List<T> matchingItems = new List<T>();
+			foreach (T item in collection) if (match(item)) matchingItems.Add(item);
+			foreach (T matchingItem in matchingItems) perform(matchingItem);
+			matchingItems.Clear();
 		}
 
 		public static void Execute(ICollection<T> collection, Predicate<T> match, DoActionCallback perform)
 		{
-			List<T> itemsToRemove = new List<T>();
-			foreach (T item in collection) if (match(item)) itemsToRemove.Add(item);
-			foreach (T itemToRemove in itemsToRemove) perform(itemToRemove);
-			itemsToRemove.Clear();
+			List<T> matchingItems = new List<T>();
+			foreach (T item in collection) if (match(item)) matchingItems.Add(item);
+			foreach (T matchingItem in matchingItems) perform(matchingItem);
+			matchingItems.Clear();
 		}
 
 		/// <summary>
@@ -49,10 +49,10 @@ namespace Torrimex.Toolkit.Collections
 		/// </summary>
 		public static void Execute(IDictionary<string, T> collection, Predicate<T> match, DoActionCallback perform)
 		{
-			List<T> itemsToRemove = new List<T>();
-			foreach (KeyValuePair<string, T> pair in collection) if (match(pair.Value)) itemsToRemove.Add(pair.Value);
-			foreach (T itemToRemove in itemsToRemove) perform(itemToRemove);
-			itemsToRemove.Clear();
+			List<T> matchingItems = new List<T>();
+			foreach (KeyValuePair<string, T> pair in collection) if (match(pair.Value)) matchingItems.Add(pair.Value);
+			foreach (T matchingItem in matchingItems) perform(matchingItem);
+			matchingItems.Clear();
 		}
 	}
 
@@ -66,30 +66,30 @@ namespace Torrimex.Toolkit.Collections
 	/// </summary>
 	public static class DoActionPerItems
 	{
-		public delegate void DoActionCallback(object key);
+		public delegate void DoActionCallback(object item);
 
 		public static void Execute(List<object> collection, Predicate<object> match, DoActionCallback perform)
 		{
-			List<object> itemsToRemove = collection.FindAll(match);
-			foreach (object itemToRemove in itemsToRemove) perform(itemToRemove);
-			itemsToRemove.Clear();
+			List<object> matchingItems = collection.FindAll(match);
+			foreach (object matchingItem in matchingItems) perform(matchingItem);
+			matchingItems.Clear();
 		}
 
 		public static void Execute(ICollection collection, Predicate<object> match, DoActionCallback perform)
 		{
-			List<object> itemsToRemove = new List<object>();
-			foreach (object item in collection) if (match(item)) itemsToRemove.Add(item);
-			foreach (object itemToRemove in itemsToRemove) perform(itemToRemove);
-			itemsToRemove.Clear();
+			List<object> matchingItems = new List<object>();
+			foreach (object item in collection) if (match(item)) matchingItems.Add(item);
+			foreach (object matchingItem in matchingItems) perform(matchingItem);
+			matchingItems.Clear();
 		}
 
 		public static void Execute(IDictionary collection, Predicate<object> match, DoActionCallback perform)
 		{
-			List<object> itemsToRemove = new List<object>();
+			List<object> matchingItems = new List<object>();
 			// Keys are copied before the action runs, so the action may remove entries by key.
-			foreach (object key in collection.Keys) if (match(key)) itemsToRemove.Add(key);
-			foreach (object itemToRemove in itemsToRemove) perform(itemToRemove);
-			itemsToRemove.Clear();
+			foreach (object key in collection.Keys) if (match(key)) matchingItems.Add(key);
+			foreach (object matchingItem in matchingItems) perform(matchingItem);
+			matchingItems.Clear();
 		}
 	}
 
