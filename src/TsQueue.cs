@@ -98,7 +98,6 @@ namespace Torrimex.Toolkit.Collections
 
         public override object Dequeue()
         {
-            object o;
             lock(this.SyncRoot)
             {
                 // The empty-queue event is raised while the lock is held, before waiting. When the
@@ -109,10 +108,8 @@ namespace Torrimex.Toolkit.Collections
                     OnItemDequeued(ItemDequeuedEventArgs.EmptyQueue);
                     Monitor.Wait(this.SyncRoot);
                 }
-                o = base.Dequeue();
+                return base.Dequeue();
             }
-
-            return o;
         }
 
         public bool Enabled
